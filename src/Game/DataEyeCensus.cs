@@ -4,7 +4,7 @@ namespace Game
 {
     /// <summary>
     /// Static wrappers that forward game events to the DataEye SDK classes (DCAgent, DCAccount,
-    /// DCLevels, DCTask, DCItem, DCCoin, DCVirtualCurrency).
+    /// DCLevels, DCTask, DCItem, DCCoin, DCVirtualCurrency, DCEvent).
     /// </summary>
     public class DataEyeCensus : MonoBehaviour
     {
@@ -28,6 +28,7 @@ namespace Game
         //设置自定义分析事件
         public static void GAEvent(string eventid, string eventname)
         {
+            DCEvent.onEvent(eventid, eventname);
         }
         //初始化Account with appkey 和channel
         public static void GAInit()
