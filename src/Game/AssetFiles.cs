@@ -185,6 +185,7 @@ namespace Game
                         if (ms.Read(properties, 0, 5) != 5)
                         {
                             Debug.LogError("uncompress file failed: " + file_total_name);
+                            return false;
                         }
                         else
                         {
@@ -396,21 +397,24 @@ namespace Game
             file_path = root_dir + "/dabolo/dictionary_file.txt";
 
             // A missing dictionary file throws from the StreamReader constructor.
-            StreamReader sr = new StreamReader(file_path);
-            if (sr == null)
+            using (StreamReader sr = new StreamReader(file_path))
             {
-                return false;
-            }
+                if (sr == null)
+                {
+                    return false;
+                }
 
-            LoadDictionaryFileInteral(sr.ReadToEnd());
-            sr.Close();
+                LoadDictionaryFileInteral(sr.ReadToEnd());
+                sr.Close();
+            }
             return true;
 
         }
 
         /// <summary>
         /// Fails when the source is missing or file_name escapes dest_path. With compressed set, it
-        /// reads the same 5-byte LZMA header layout as SaveFileToLocalDisk.
+        /// reads the same 5-byte LZMA header layout as SaveFileToLocalDisk, and fails on a source
+        /// shorter than that header.
         /// </summary>
         public static bool CopyFileInUnityEditorMode(string src_file, string dest_path, string file_name, bool compressed = false)
         {
@@ -445,23 +449,24 @@ namespace Game
                 }
                 else
                 {
-                    FileStream ms = new FileStream(src_file, FileMode.Open);
-                    FileStream fs = new FileStream(dest_path + "/" + file_name, FileMode.Create);
-
-                    byte[] properties = new byte[5];
-                    if (ms.Read(properties, 0, 5) != 5)
+                    using (FileStream ms = new FileStream(src_file, FileMode.Open))
+                    using (FileStream fs = new FileStream(dest_path + "/" + file_name, FileMode.Create))
                     {
-                        Debug.LogError("uncompress file failed: " + src_file);
-                        ms.Dispose();
-                        ms = null;
-                    }
-                    else
-                    {
-                        Decoder coder = new Decoder();
-                        coder.SetDecoderProperties(properties);
-                        coder.Code(ms, fs, ms.Length - ms.Position, -1, null);
-                        fs.Flush();
-                        fs.Close();
+                        byte[] properties = new byte[5];
+                        if (ms.Read(properties, 0, 5) != 5)
+                        {
+                            Debug.LogError("uncompress file failed: " + src_file);
+                            ms.Dispose();
+                            return false;
+                        }
+                        else
+                        {
+                            Decoder coder = new Decoder();
+                            coder.SetDecoderProperties(properties);
+                            coder.Code(ms, fs, ms.Length - ms.Position, -1, null);
+                            fs.Flush();
+                            fs.Close();
+                        }
                     }
                 }
 

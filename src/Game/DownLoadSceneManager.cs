@@ -128,6 +128,8 @@ namespace Game
             if (newVersion == null)
             {
                 Debug.LogError("new version error!!");
+                Notify("下载失败，请检查网络连接");
+                yield break;
             }
             //生成下载列表（比较本地资源和服务器资源，经过计算得出）
             Notify("生成资源下载列表");
@@ -163,6 +165,11 @@ namespace Game
 
                 Notify("开始下载资源");
                 yield return StartCoroutine(DownLoadAssetBundleSync(listToDownload, compress));
+                if (m_Error == true)
+                {
+                    Notify("下载失败，请检查网络连接");
+                    yield break;
+                }
             }
 
             Notify("保存Version文件");
@@ -556,6 +563,7 @@ namespace Game
                 if (!string.IsNullOrEmpty(www_manifest.error))
                 {
                     Debug.LogError("download manifest from " + manifestUrl + " error " + www_manifest.error);
+                    m_Error = true;
                     www_manifest.Dispose();
                     www_manifest = null;
                     yield break;
@@ -587,6 +595,7 @@ namespace Game
                 else
                 {
                     Debug.LogError("DownLoadAssetBundleSync " + assetBundleName + " Failed ! Error : " + www_assetBundle.error);
+                    m_Error = true;
                 }
                 www_assetBundle.Dispose();
                 www_assetBundle = null;
@@ -662,6 +671,7 @@ namespace Game
                         www_ab_version_in_streaming.Dispose();
                         yield break;
                     }
+                    www_ab_version_in_streaming.Dispose();
 
                     string version_file_dest_path = AssetFiles.root_dir + "/dabolo";
                     string dest_path = AssetFiles.root_dir + "/asset_bundle_compressed/AssetBundles/" + AssetFiles.GetPlatformName();
@@ -723,6 +733,7 @@ namespace Game
                 {
                     Debug.LogError("CopyFileFromStreamingAssetsFolder Failed ! File Path " + dest_path);
                 }
+                www_ab.Dispose();
             }
 
             private string[] GetAllAssetBundleNamesInVersionFile(string version_file_content, out bool isCompressed)

@@ -107,6 +107,8 @@ namespace Game.Tests
 
         [Theory]
         [InlineData("Android/asset_bundle_version.txt", "下载失败，请检查网络连接")]
+        [InlineData("Android/ui.unity3d", "下载失败，请检查网络连接")]
+        [InlineData("Android/Android", "下载失败，请检查网络连接")]
         [InlineData("Android/allScriptInGameObjectInfo.txt", "下载 ScriptInGameObjectInfoFile 失败，请检查网络连接")]
         [InlineData("Android/allVariableInfo.txt", "下载 ScriptVariableInfoFile 失败，请检查网络连接")]
         [InlineData("Android/ButtonInGameObjectInfo.txt", "下载 ButtonInGameObjectInfoFile 失败，请检查网络连接")]
