@@ -393,8 +393,7 @@ namespace Game
 
         public static bool LoadDictionaryFileFromLocal()
         {
-            string file_path = string.Empty;
-            file_path = root_dir + "/dabolo/dictionary_file.txt";
+            string file_path = root_dir + "/dabolo/dictionary_file.txt";
 
             // A missing dictionary file throws from the StreamReader constructor.
             using (StreamReader sr = new StreamReader(file_path))

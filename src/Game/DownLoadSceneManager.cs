@@ -219,9 +219,8 @@ namespace Game
         {
             // 此时加载的 ab 资源包实际上就是刚刚下载好，最新版本的了，所以可以直接加载
             string platformFolderForAssetBundles = AssetFiles.GetPlatformFolderForAssetBundles(Application.platform);
-            AssetBundle dll_ab = null;
             string basePath = AssetFiles.root_dir + "/asset_bundle_compressed/AssetBundles/" + platformFolderForAssetBundles + "/";
-            dll_ab = AssetBundle.CreateFromFile(basePath + "logic_script_dll.unity3d");
+            AssetBundle dll_ab = AssetBundle.CreateFromFile(basePath + "logic_script_dll.unity3d");
             Debug.Log("Dll Debug : load logic_script_dll.unity3d Done !");
             if (dll_ab != null)
             {
@@ -649,8 +648,7 @@ namespace Game
                 {
                     //先获取asset_bundle_version.txt文件
                     string version_file = AB_path_in_StreamingAssets + "asset_bundle_version.txt";
-                    WWW www_ab_version_in_streaming = null;
-                    www_ab_version_in_streaming = new WWW(version_file);
+                    WWW www_ab_version_in_streaming = new WWW(version_file);
                     yield return www_ab_version_in_streaming;
                     //获取全部ab的name
                     bool compressed = false;
